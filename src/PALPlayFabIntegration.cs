@@ -127,6 +127,12 @@ namespace PlatformAbstractionLayer
 			Debug.LogError("Failed to report player: " + error.ErrorMessage);
 		}
 
+		// Starts the platform's login, keeping the title ID.
+		public Task Login(string titleID, bool createAccount) {
+			_titleID = titleID;
+			return LoginWithPlatform(titleID, createAccount);
+		}
+
 		// Platform implementations should implement this function
 		// and then call OnLoginWithPlatformCompleted / Failed.
 		protected abstract Task LoginWithPlatform(string titleID, bool createAccount);
