@@ -14,7 +14,6 @@ namespace PlayFab
 	public class PlayFabRequestCommon { public PlayFabAuthenticationContext AuthenticationContext; }
 
 	public static class PlayFabClientAPI {
-		// Requests the service accepted
 		public static readonly List<PlayFabRequestCommon> Requests = new();
 
 		private static readonly Dictionary<string, PlayFabAuthenticationContext> _players = new();
@@ -26,9 +25,9 @@ namespace PlayFab
 			}
 
 			if (player == null) {
-				errorCallback?.Invoke(new PlayFabError { Error = PlayFabErrorCode.AccountNotFound, ErrorMessage = "Account not found" });
+				errorCallback(new PlayFabError { Error = PlayFabErrorCode.AccountNotFound, ErrorMessage = "Account not found" });
 			} else {
-				resultCallback?.Invoke(new LoginResult { PlayFabId = player.PlayFabId, AuthenticationContext = player });
+				resultCallback(new LoginResult { PlayFabId = player.PlayFabId, AuthenticationContext = player });
 			}
 		}
 
