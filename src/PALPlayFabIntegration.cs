@@ -102,8 +102,10 @@ namespace PlatformAbstractionLayer
 		private void OnGetPhotonTokenFailed(PlayFabError error) {
 			Debug.LogError("Error getting photon token: " + error.ErrorMessage);
 
-			// Clear promise
+			// Clear and fail promise
+			var promise = _photonToken;
 			_photonToken = null;
+			promise.SetException(new Exception(error.ErrorMessage));
 		}
 
 		public void ReportPlayer(string playFabID, string reason, string playerComment, string sessionID) {
